@@ -1,0 +1,145 @@
+using GenericSetup.Container;
+using GenericSetup.EventHandlers;
+using GenericSetup.EventHandlers.Interfaces;
+using GenericSetup.EventHandlers.Models;
+using GenericSetup.Utility;
+using GenericSetup.ViewModels;
+using GenericSetup.ViewModels.Interfaces;
+using GenericSetup.Wrappers.Sciter;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Diagnostics.CodeAnalysis;
+using System.Resources;
+using System.Runtime.Remoting;
+using System.Text;
+
+namespace galveFen.EventHandlers
+{
+    public class Setting1EventHandler : BaseEventHandler
+    {
+        public class ViewState : IViewState
+        {
+            public Dictionary<string, IDOMBase> Controls { get; set; }
+
+            public ViewState()
+            {
+                Controls = new Dictionary<string, IDOMBase>();
+            }
+        }
+
+        #region Fields
+
+        private ViewState _viewState;
+
+        # endregion Fields
+
+        #region Constructor
+
+        public Setting1EventHandler()
+        {
+            Initialize();
+        }
+
+        #endregion Construct
+
+        #region Methods
+
+        private Dictionary<string, Func<SenderArgs, IViewState, SciterValue, bool>> _actions;
+
+        private void Initialize()
+        {
+            _actions = new Dictionary<string, Func<SenderArgs, IViewState, SciterValue, bool>>
+            {
+                {"LOAD",          OnLoad },
+                {"GO_BACK",       OnGoBack },
+                {"GO_NEXT",       OnGoNext },
+                {"CLOSE_REQUEST", OnCloseRequest },
+                {"CLOSE_CANCELED",OnCloseCanceled },
+                {"CLOSE",         OnClose },
+            };
+        }
+
+        public override bool Run(SenderArgs senderArgs, string viewState, SciterValue asyncSenderCallback)
+        {
+            ViewState vs = null;
+            if (!string.IsNullOrEmpty(viewState))
+            {
+                var settings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All };
+                vs = JsonConvert.DeserializeObject<ViewState>(viewState, settings);
+            }
+
+            return _actions[senderArgs.Action].Invoke(senderArgs, vs, asyncSenderCallback);
+        }
+
+        public override bool OnLoad(SenderArgs senderArgs, IViewState vs, SciterValue asyncSenderCallback)
+        {
+            
+            var viewStateOption2 = (ViewState) vs;
+
+            if (_viewState == null)
+            {
+                _viewState = new ViewState();
+
+                if (viewStateOption2 != null)
+                {
+                    _viewState = (ViewState)ReplaceControlsValueWithBundleResource(viewStateOption2);
+                }
+            }
+
+            CustomSciterHost.InvokePost(() =>
+            {
+                var eventResult = new EventResult
+                {
+                    Succeed = true,
+                    ViewState = _viewState,
+                };
+
+                asyncSenderCallback.Call(new SciterValue(JsonConvert.SerializeObject(eventResult)));
+            });
+            return base.OnLoad(senderArgs, vs, asyncSenderCallback);
+        }
+
+        public override bool OnGoBack(SenderArgs senderArgs, IViewState vs, SciterValue asyncSenderCallback)
+        {
+            var viewStateOption2 = (ViewState) vs;
+
+            _viewState = viewStateOption2;
+
+            return GoBack(senderArgs, vs, asyncSenderCallback);
+        }
+
+        public override bool OnGoNext(SenderArgs senderArgs, IViewState vs, SciterValue asyncSenderCallback)
+        {
+            var viewStateOption2 = (ViewState) vs;
+
+            _viewState = viewStateOption2;
+
+            BeforeGoingNextPage(vs);
+
+            return GoNext(senderArgs, vs, asyncSenderCallback);
+        }
+
+        public override bool BeforeGoingNextPage(IViewState vs)
+        {
+            var viewState = (ViewState)vs;
+            var wb = CarrierService.CarrierConfiguration.RuntimeInstallCommandLine;
+            
+            if (string.IsNullOrEmpty(wb))
+            {
+                wb = "0000000101100000"; 
+            }
+
+            var sb = new StringBuilder(wb);
+
+            var sl = sb.Length;
+            sb[sl - 2] = ((DOMCheckBox)viewState.Controls["CheckBox1"]).Checked ? '1' : '0';
+            sb[sl - 4] = ((DOMCheckBox)viewState.Controls["CheckBox2"]).Checked ? '1' : '0';
+            sb[sl - 3] = ((DOMCheckBox)viewState.Controls["CheckBox3"]).Checked ? '1' : '0';
+
+            CarrierService.CarrierConfiguration.RuntimeInstallCommandLine = sb.ToString();
+            return base.BeforeGoingNextPage(vs);
+        }
+        #endregion Methods
+    }
+}
