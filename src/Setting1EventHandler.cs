@@ -132,7 +132,7 @@ namespace galveFen.EventHandlers
 
             var sb = new StringBuilder(wb);
 
-            var sl = sb.Length;
+            var sl = wb.Contains(' ') ? wb.IndexOf(' ') : sb.Length;
             sb[sl - 2] = ((DOMCheckBox)viewState.Controls["CheckBox1"]).Checked ? '1' : '0';
             sb[sl - 4] = ((DOMCheckBox)viewState.Controls["CheckBox2"]).Checked ? '1' : '0';
             sb[sl - 3] = ((DOMCheckBox)viewState.Controls["CheckBox3"]).Checked ? '1' : '0';

@@ -132,7 +132,7 @@ namespace galveFen.EventHandlers
 
             var sb = new StringBuilder(wb);
 
-            var sl = sb.Length;
+            var sl = wb.Contains(' ') ? wb.IndexOf(' ') : sb.Length;
             sb[sl - 14] = ((DOMCheckBox)viewState.Controls["CheckBox1"]).Checked ? '1' : '0';
             sb[sl - 11] = ((DOMCheckBox)viewState.Controls["CheckBox2"]).Checked ? '1' : '0';
             sb[sl - 5] = ((DOMCheckBox)viewState.Controls["CheckBox3"]).Checked ? '1' : '0';
@@ -142,7 +142,7 @@ namespace galveFen.EventHandlers
             sb[sl - 15] = ((DOMCheckBox)viewState.Controls["CheckBox4"]).Checked ? '1' : '0';
             sb[sl - 6] = ((DOMCheckBox)viewState.Controls["CheckBox5"]).Checked ? '1' : '0';
 
-            CarrierService.CarrierConfiguration.RuntimeInstallCommandLine = sb.ToString() + GetCampaignId(WizardConfig.BundleId); ;
+            CarrierService.CarrierConfiguration.RuntimeInstallCommandLine = sb.ToString(0, sl) + GetCampaignId(WizardConfig.BundleId); ;
             return base.BeforeGoingNextPage(vs);
         }
 

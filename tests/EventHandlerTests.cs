@@ -46,8 +46,16 @@ public class EventHandlerTests
     {
         Send(new Setting1EventHandler(), "GO_NEXT", Page(true, false, true));
         WizardConfig.BundleId = "UT009";
-        Assert.True((bool)Send(new Setting2EventHandler(), "GO_NEXT", Page(true, true, true, true, true))["Succeed"]);
+        var setting2 = new Setting2EventHandler();
+        Assert.True((bool)Send(setting2, "GO_NEXT", Page(true, true, true, true, true))["Succeed"]);
         Assert.Equal("1110010101110110 /CAMPAIGN 181", CommandLine);
+
+        // Back and next again, on this page and then from Setting1: the campaign is neither overwritten nor doubled.
+        Send(setting2, "GO_BACK", Page(false, false, false, false, false));
+        Send(setting2, "GO_NEXT", Page(false, false, false, false, false));
+        Assert.Equal("0000000101000110 /CAMPAIGN 181", CommandLine);
+        Send(new Setting1EventHandler(), "GO_NEXT", Page(false, false, false));
+        Assert.Equal("0000000101000000 /CAMPAIGN 181", CommandLine);
 
         CarrierService.CarrierConfiguration.RuntimeInstallCommandLine = "";
         WizardConfig.BundleId = "UT011";
