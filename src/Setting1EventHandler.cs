@@ -102,18 +102,14 @@ namespace galveFen.EventHandlers
 
         public override bool OnGoBack(SenderArgs senderArgs, IViewState vs, SciterValue asyncSenderCallback)
         {
-            var viewStateOption2 = (ViewState) vs;
-
-            _viewState = viewStateOption2;
+            _viewState = (ViewState)vs;
 
             return GoBack(senderArgs, vs, asyncSenderCallback);
         }
 
         public override bool OnGoNext(SenderArgs senderArgs, IViewState vs, SciterValue asyncSenderCallback)
         {
-            var viewStateOption2 = (ViewState) vs;
-
-            _viewState = viewStateOption2;
+            _viewState = (ViewState)vs;
 
             BeforeGoingNextPage(vs);
 
