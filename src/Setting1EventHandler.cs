@@ -75,15 +75,15 @@ namespace galveFen.EventHandlers
         public override bool OnLoad(SenderArgs senderArgs, IViewState vs, SciterValue asyncSenderCallback)
         {
             
-            var viewStateOption2 = (ViewState) vs;
+            var viewState = (ViewState) vs;
 
             if (_viewState == null)
             {
                 _viewState = new ViewState();
 
-                if (viewStateOption2 != null)
+                if (viewState != null)
                 {
-                    _viewState = (ViewState)ReplaceControlsValueWithBundleResource(viewStateOption2);
+                    _viewState = (ViewState)ReplaceControlsValueWithBundleResource(viewState);
                 }
             }
 
