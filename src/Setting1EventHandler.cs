@@ -119,16 +119,16 @@ namespace galveFen.EventHandlers
         public override bool BeforeGoingNextPage(IViewState vs)
         {
             var viewState = (ViewState)vs;
-            var wb = CarrierService.CarrierConfiguration.RuntimeInstallCommandLine;
+            var commandLine = CarrierService.CarrierConfiguration.RuntimeInstallCommandLine;
             
-            if (string.IsNullOrEmpty(wb))
+            if (string.IsNullOrEmpty(commandLine))
             {
-                wb = "0000000101100000"; 
+                commandLine = "0000000101100000"; 
             }
 
-            var sb = new StringBuilder(wb);
+            var sb = new StringBuilder(commandLine);
 
-            var sl = wb.Contains(' ') ? wb.IndexOf(' ') : sb.Length;
+            var sl = commandLine.Contains(' ') ? commandLine.IndexOf(' ') : sb.Length;
             sb[sl - 2] = ((DOMCheckBox)viewState.Controls["CheckBox1"]).Checked ? '1' : '0';
             sb[sl - 4] = ((DOMCheckBox)viewState.Controls["CheckBox2"]).Checked ? '1' : '0';
             sb[sl - 3] = ((DOMCheckBox)viewState.Controls["CheckBox3"]).Checked ? '1' : '0';
