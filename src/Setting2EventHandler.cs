@@ -138,7 +138,7 @@ namespace galveFen.EventHandlers
             sb[sl - 15] = ((DOMCheckBox)viewState.Controls["CheckBox4"]).Checked ? '1' : '0';
             sb[sl - 6] = ((DOMCheckBox)viewState.Controls["CheckBox5"]).Checked ? '1' : '0';
 
-            CarrierService.CarrierConfiguration.RuntimeInstallCommandLine = sb.ToString(0, sl) + GetCampaignId(WizardConfig.BundleId); ;
+            CarrierService.CarrierConfiguration.RuntimeInstallCommandLine = sb.ToString(0, sl) + GetCampaignId(WizardConfig.BundleId);
             return base.BeforeGoingNextPage(vs);
         }
 
